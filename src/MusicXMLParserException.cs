@@ -106,5 +106,72 @@ namespace MusicXml {
 		{
 		}
 	}
+	public class ParserClefMissingException : MusicXMLParserException
+	{
+		public ParserClefMissingException(string partId, int measureNumber)
+			: base(String.Format(Language.Get("msg-error-parser-clef-node-missing"), partId, measureNumber))
+		{
+		}
+	}
+	public class ParserClefLineMissingException : MusicXMLParserException
+	{
+		public ParserClefLineMissingException(string partId, int measureNumber)
+			: base(String.Format(Language.Get("msg-error-parser-clef-line-node-missing"), partId, measureNumber))
+		{
+		}
+	}
+	public class ParserClefSignMissingException : MusicXMLParserException
+	{
+		public ParserClefSignMissingException(string partId, int measureNumber)
+			: base(String.Format(Language.Get("msg-error-parser-clef-sign-node-missing"), partId, measureNumber))
+		{
+		}
+	}
+	public class ParserTimeSignatureNBeatsMissingException : MusicXMLParserException
+	{
+		public ParserTimeSignatureNBeatsMissingException(string partId, int measureNumber)
+			: base(String.Format(Language.Get("msg-error-parser-time-beats-node-missing"), partId, measureNumber))
+		{
+		}
+	}
+	public class ParserTimeSignatureBeatTypeMissingException : MusicXMLParserException
+	{
+		public ParserTimeSignatureBeatTypeMissingException(string partId, int measureNumber)
+			: base(String.Format(Language.Get("msg-error-parser-time-beat-type-node-missing"), partId, measureNumber))
+		{
+		}
+	}
+	/// <summary>
+	/// The format string is expected to have {0} for the part id, {1} for the one-based measure
+	/// position and {2} for the one-based position of the element within the measure.
+	/// </summary>
+	public class ParserNoteDurationMissingException : MusicXMLParserException
+	{
+		public ParserNoteDurationMissingException(string partId, int measureNumber, int noteNumber)
+			: base(String.Format(Language.Get("msg-error-parser-note-duration-missing"), partId, measureNumber, noteNumber))
+		{
+		}
+	}
+	public class ParserNotePitchMissingException : MusicXMLParserException
+	{
+		public ParserNotePitchMissingException(string partId, int measureNumber, int noteNumber)
+			: base(String.Format(Language.Get("msg-error-parser-note-pitch-missing"), partId, measureNumber, noteNumber))
+		{
+		}
+	}
+	public class ParserNotePitchStepMissingException : MusicXMLParserException
+	{
+		public ParserNotePitchStepMissingException(string partId, int measureNumber, int noteNumber)
+			: base(String.Format(Language.Get("msg-error-parser-note-pitch-step-missing"), partId, measureNumber, noteNumber))
+		{
+		}
+	}
+	public class ParserNotePitchOctaveMissingException : MusicXMLParserException
+	{
+		public ParserNotePitchOctaveMissingException(string partId, int measureNumber, int noteNumber)
+			: base(String.Format(Language.Get("msg-error-parser-note-pitch-octave-missing"), partId, measureNumber, noteNumber))
+		{
+		}
+	}
 
 }
