@@ -387,8 +387,8 @@ namespace MusicXml
         }
 
         /// <summary>
-        /// Number becomes the smallest value in a comma list, capped at 2. "1,2" gives 1, "3" gives
-        /// 2, and "1, 2" fails in Convert.ToInt32 only if the library cannot trim the space.
+        /// Number becomes the smallest value in a comma list. "1,2" gives 1, "3" gives 3, and
+        /// "1, 2" fails in Convert.ToInt32 only if the library cannot trim the space.
         /// Without the attribute, Number stays at its default.
         /// </summary>
         private static BarlineEnding GetBarlineEnding(NanoXMLNode node)
@@ -404,9 +404,7 @@ namespace MusicXml
                 if (attribute != null)
                 {
                     var splits = attribute.value.Split(',');
-                    // Starting value of the minimum. Any ending number of 2 or more is reported as
-                    // 2.
-                    var minvalue = Convert.ToInt32(2);
+                    var minvalue = int.MaxValue;
 
                     foreach (var split in splits)
                     {
@@ -685,10 +683,11 @@ namespace MusicXml
 
                 switch (nodeName)
                 {
-                    // An unpitched note returns at once with whatever was read so far, skipping
-                    // the duration and pitch checks.
+                    // An unpitched note counts as having its pitch; the rest of it is read as for
+                    // any other note.
                     case "unpitched":
-                        return note;
+                        noPitchSpecified = true;
+                        break;
 
                     case "type":
                         note.Type = childNode.value;
@@ -1145,6 +1144,7 @@ namespace MusicXml
                 var identification = new Identification();
 
                 identification.Creator = GetCreator(identificationNode);
+                identification.Encoding = GetEncoding(identificationNode);
 
                 var rightsNode = identificationNode.SelectSingleNode("rights");
 

@@ -126,6 +126,17 @@ namespace MusicXml.Tests
         }
 
         [Fact]
+        public void EncodingIsRead()
+        {
+            var encoding = MusicXmlParser.GetScore("<score-partwise><identification><encoding><encoder>Ann</encoder><software>Editor 2</software>"
+                + "<encoding-description>By hand</encoding-description><encoding-date>2024-03-05</encoding-date></encoding></identification>"
+                + "<part-list><score-part id=\"P1\"/></part-list><part id=\"P1\"><measure number=\"1\">" + FirstAttributes + "</measure></part></score-partwise>").Identification.Encoding;
+
+            Assert.Equal(("Ann", "Editor 2", "By hand"), (encoding.Encoder, encoding.Software, encoding.Description));
+            Assert.Equal(new DateTime(2024, 3, 5), encoding.EncodingDate);
+        }
+
+        [Fact]
         public void TimeWiseScoreIsReadInFull()
         {
             var xml = @"<?xml version=""1.0"" encoding=""UTF-8""?>
@@ -256,6 +267,15 @@ namespace MusicXml.Tests
         }
 
         [Fact]
+        public void UnpitchedNoteIsReadLikeAnyOther()
+        {
+            var note = (Note)ParseMeasure(FirstAttributes + "<note><unpitched><display-step>E</display-step><display-octave>4</display-octave></unpitched>"
+                + "<duration>2</duration><voice>3</voice><type>quarter</type></note>").MeasureElements.Single();
+
+            Assert.Equal((2, 3, "quarter"), (note.Duration, note.Voice, note.Type));
+        }
+
+        [Fact]
         public void NoteWithTypeButNoDurationIsAccepted()
         {
             var note = (Note)ParseMeasure(FirstAttributes + "<note><grace/><pitch><step>C</step><octave>4</octave></pitch><type>eighth</type></note>").MeasureElements.Single();
@@ -275,6 +295,16 @@ namespace MusicXml.Tests
                 + "<clef><sign>G</sign><line>2</line></clef></attributes>" + Rest);
 
             Assert.Equal(expected, measure.Attributes.Time.Symbol);
+        }
+
+        [Theory]
+        [InlineData("1,2", 1)]
+        [InlineData("3", 3)]
+        public void EndingNumberIsTheSmallestInItsList(string number, int expected)
+        {
+            var measure = ParseMeasure(FirstAttributes + "<barline><ending number=\"" + number + "\" type=\"start\"/></barline>");
+
+            Assert.Equal(expected, measure.Barlines.Single().Ending.Number);
         }
     }
 }

@@ -40,6 +40,7 @@ namespace MusicXml.Domain {
 	{
 		public Creator Creator { get; set; }
 		public string Rights { get; set; }
+		public Encoding Encoding { get; set; }
 	}
 
 	public class Creator
