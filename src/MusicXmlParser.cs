@@ -671,29 +671,27 @@ namespace MusicXml
 
             var nChildNodes = noteNode.subNodes.Count;
 
-            // Despite the "no" in their names, these flags are true when the element is present.
-            var noDurationSpecified = false;
-            var noPitchSpecified = false;
-            var noRestSpecified = false;
+            var durationSpecified = false;
+            var pitchSpecified = false;
+            var restSpecified = false;
 
             for (var i = 0; i < nChildNodes; i++)
             {
                 var childNode = noteNode.subNodes[i];
-                var nodeName = childNode.name;
 
-                switch (nodeName)
+                switch (childNode.name)
                 {
                     // An unpitched note counts as having its pitch; the rest of it is read as for
                     // any other note.
                     case "unpitched":
-                        noPitchSpecified = true;
+                        pitchSpecified = true;
                         break;
 
                     case "type":
                         note.Type = childNode.value;
                         // A note with "type" but no "duration", such as a grace note, passes the
                         // duration check with Duration left at its default.
-                        noDurationSpecified = true;
+                        durationSpecified = true;
                         break;
 
                     case "voice":
@@ -702,12 +700,12 @@ namespace MusicXml
 
                     case "duration":
                         note.Duration = Convert.ToInt32(childNode.value);
-                        noDurationSpecified = true;
+                        durationSpecified = true;
                         break;
 
                     case "pitch":
                         note.Pitch = GetPitch(childNode);
-                        noPitchSpecified = true;
+                        pitchSpecified = true;
                         break;
 
                     case "staff":
@@ -720,7 +718,7 @@ namespace MusicXml
 
                     case "rest":
                         note.IsRest = true;
-                        noRestSpecified = true;
+                        restSpecified = true;
                         break;
 
                     case "dot":
@@ -763,13 +761,13 @@ namespace MusicXml
             }
 
             // A note needs a type or a duration.
-            if (!noDurationSpecified)
+            if (!durationSpecified)
             {
                 throw new ParserNoteDurationMissingException(partId, measureIndex + 1, noteIndex + 1);
             }
 
             // A note needs a pitch or a rest. Pitch itself validates step and octave in GetPitch.
-            if (!noRestSpecified && !noPitchSpecified)
+            if (!restSpecified && !pitchSpecified)
             {
                 throw new ParserNotePitchMissingException(partId, measureIndex + 1, noteIndex + 1);
             }
