@@ -131,18 +131,18 @@ namespace MusicXml
 
             FillScore(scoreNode, document);
 
-            var nMeasures = document.SelectNodes("measure");
+            var measureNodes = document.SelectNodes("measure");
 
-            if (nMeasures == null)
+            if (measureNodes == null)
                 throw new ParserTimewiseMeasuresMissingException();
 
             // In time-wise layout, measures are the outer loop and each measure repeats every
             // part. So measure 0 applies the first-measure rules to all parts at once.
             measureIndex = 0;
 
-            while (measureIndex < nMeasures.Count)
+            while (measureIndex < measureNodes.Count)
             {
-                var partNodes = nMeasures[measureIndex].SelectNodes("part");
+                var partNodes = measureNodes[measureIndex].SelectNodes("part");
 
                 if (partNodes == null)
                     throw new ParserTimewisePartsMissingException(measureIndex + 1);
@@ -545,11 +545,11 @@ namespace MusicXml
         {
             var harmony = new Harmony();
 
-            var harmonyChildNode = node.SelectSingleNode("kind");
+            var kindNode = node.SelectSingleNode("kind");
 
-            if (harmonyChildNode != null)
+            if (kindNode != null)
             {
-                harmony.Kind = harmonyChildNode.value;
+                harmony.Kind = kindNode.value;
             }
 
             harmony.Root = GetHarmonyRoot(node);
@@ -1225,15 +1225,15 @@ namespace MusicXml
         /// Joins the text of every matching child, one per line, so the result ends with a line
         /// break. It returns an empty string when none match.
         /// </summary>
-        private static string GetInnerTextOfChildTag(NanoXMLNode encodingNode, String tagName)
+        private static string GetInnerTextOfChildTag(NanoXMLNode parentNode, String tagName)
         {
-            var nCreatorNodes = encodingNode.SelectNodes(tagName);
+            var childNodes = parentNode.SelectNodes(tagName);
 
-            if (nCreatorNodes != null)
+            if (childNodes != null)
             {
                 var sb = new StringBuilder();
 
-                foreach (var node in nCreatorNodes)
+                foreach (var node in childNodes)
                 {
                     sb.AppendLine(node.value);
                 }
