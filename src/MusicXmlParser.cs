@@ -100,23 +100,23 @@ namespace MusicXml
                 if (measureNodes == null)
                     throw new ParserPartwiseMeasuresMissingException(partId);
 
-                var partNode = score.Parts[i];
+                var part = score.Parts[i];
                 // Reset for each part, because the first-measure rules in GetMeasureAttributes,
                 // GetClef and GetTime apply to measure 0 of every part.
                 measureIndex = 0;
 
                 while (measureIndex < measureNodes.Count)
                 {
-                    var measureNode = new MeasurePartWise();
+                    var measure = new MeasurePartWise();
 
-                    partNode.Measures.Add(measureNode);
+                    part.Measures.Add(measure);
 
-                    FillMeasureAndNoteAttributes(measureNode, measureNodes[measureIndex]);
+                    FillMeasureAndNoteAttributes(measure, measureNodes[measureIndex]);
 
                     // The measure number comes from the "number" attribute, not from its position.
                     // A measure without that attribute fails on the null, and a non-integer value
                     // fails in int.Parse.
-                    measureNode.Number = int.Parse(measureNodes[measureIndex].GetAttribute("number").value);
+                    measure.Number = int.Parse(measureNodes[measureIndex].GetAttribute("number").value);
 
                     measureIndex++;
                 }
@@ -127,9 +127,9 @@ namespace MusicXml
 
         private static ScoreTimeWise processTimeWiseScore(NanoXMLNode document)
         {
-            var scoreNode = new ScoreTimeWise();
+            var score = new ScoreTimeWise();
 
-            FillScore(scoreNode, document);
+            FillScore(score, document);
 
             var measureNodes = document.SelectNodes("measure");
 
@@ -147,10 +147,10 @@ namespace MusicXml
                 if (partNodes == null)
                     throw new ParserTimewisePartsMissingException(measureIndex + 1);
 
-                var measureNode = new MeasureTimeWise();
+                var measure = new MeasureTimeWise();
 
                 // Each time-wise measure must list as many parts as the part-list has.
-                if (scoreNode.PartList.ScoreParts.Count != partNodes.Count)
+                if (score.PartList.ScoreParts.Count != partNodes.Count)
                     throw new ParserPartsDontMatchScorePartsInPartListException();
 
                 for (var i = 0; i < partNodes.Count; i++)
@@ -162,56 +162,56 @@ namespace MusicXml
 
                     var id = xmlAttribute.value;
 
-                    if (scoreNode.PartList.ScoreParts.FindIndex(scorePart => id == scorePart.Id) == -1)
+                    if (score.PartList.ScoreParts.FindIndex(scorePart => id == scorePart.Id) == -1)
                         throw new ParserPartsDontMatchScorePartsInPartListException();
 
                     // Parts are added in the order they appear in the file, not in part-list
                     // order, so index i here matches partNodes[i] below.
-                    measureNode.Parts.Add(new TimeWisePart {Id = id});
+                    measure.Parts.Add(new TimeWisePart {Id = id});
                 }
 
-                for (var i = 0; i < measureNode.Parts.Count; i++)
+                for (var i = 0; i < measure.Parts.Count; i++)
                 {
-                    var partNode = measureNode.Parts[i];
+                    var part = measure.Parts[i];
                     // Set before filling so errors within this measure name the part being
                     // processed.
-                    partId = partNode.Id;
+                    partId = part.Id;
 
-                    FillMeasureAndNoteAttributes(partNode, partNodes[i]);
+                    FillMeasureAndNoteAttributes(part, partNodes[i]);
                 }
 
-                scoreNode.Measures.Add(measureNode);
+                score.Measures.Add(measure);
 
                 measureIndex++;
             }
 
-            return scoreNode;
+            return score;
         }
 
         /// <summary>
         /// Fills the header data shared by both layouts. The part-list is required and throws if
         /// absent, while work, movement title and identification may be null.
         /// </summary>
-        private static void FillScore(ScoreBase scoreNode, NanoXMLNode document)
+        private static void FillScore(ScoreBase score, NanoXMLNode document)
         {
-            scoreNode.Work = GetWork(document);
+            score.Work = GetWork(document);
             
             var movementTitle = document.SelectSingleNode("movement-title");
             
             if (movementTitle != null)
             {
-                scoreNode.MovementTitle = movementTitle.value;
+                score.MovementTitle = movementTitle.value;
             }
             
-            scoreNode.Identification = GetIdentification(document);
-            scoreNode.PartList = GetPartList(scoreNode, document);
+            score.Identification = GetIdentification(document);
+            score.PartList = GetPartList(score, document);
         }
 
         /// <summary>
         /// Builds score parts in file order. A score-part without an id throws, and a missing
         /// part-name leaves PartName null.
         /// </summary>
-        private static PartList GetPartList(ScoreBase scoreNode, NanoXMLNode document)
+        private static PartList GetPartList(ScoreBase score, NanoXMLNode document)
         {
             var partListNode = document.SelectSingleNode("part-list");
 
@@ -250,11 +250,11 @@ namespace MusicXml
         /// below keeps the order of notes, backups, forwards and harmonies, which is what places
         /// voices in time.
         /// </summary>
-        private static void FillMeasureAndNoteAttributes(MeasureBase measureNode,NanoXMLNode node)
+        private static void FillMeasureAndNoteAttributes(MeasureBase measure,NanoXMLNode node)
         {
-            measureNode.Attributes = GetMeasureAttributes(node);
-            measureNode.Barlines = GetBarlines(node);
-            measureNode.Direction = GetMeasureDirection(node);
+            measure.Attributes = GetMeasureAttributes(node);
+            measure.Barlines = GetBarlines(node);
+            measure.Direction = GetMeasureDirection(node);
 
             var nChildNodes = node.subNodes.Count;
 
@@ -271,19 +271,19 @@ namespace MusicXml
                     case "note":
                         // A backup or forward without a duration returns null, and that null is
                         // still added to MeasureElements.
-                        measureNode.MeasureElements.Add(GetNote(childNode));
+                        measure.MeasureElements.Add(GetNote(childNode));
                         break;
 
                     case "backup":
-                        measureNode.MeasureElements.Add(GetBackupElement(childNode));
+                        measure.MeasureElements.Add(GetBackupElement(childNode));
                         break;
 
                     case "forward":
-                        measureNode.MeasureElements.Add(GetForwardElement(childNode));
+                        measure.MeasureElements.Add(GetForwardElement(childNode));
                         break;
 
                     case "harmony":
-                        measureNode.MeasureElements.Add(GetHarmonyElement(childNode));
+                        measure.MeasureElements.Add(GetHarmonyElement(childNode));
                         break;
                 }
 
